@@ -56,7 +56,9 @@ namespace HFileConverterEXE
             }
             else
             {
-                if (m_sf.m_strEnableSplit == "0")
+                // Only Word, Excel and PowerPoint chunks are merged; other formats convert in one piece.
+                SaveFormat tfmt = GetTargetFileFormat(sf.m_strOutputFilePath);
+                if (m_sf.m_strEnableSplit == "0" || (tfmt != SaveFormat.Doc && tfmt != SaveFormat.DocX && tfmt != SaveFormat.Excel && tfmt != SaveFormat.Pptx))
                 {
                     // With splitting off, one chunk holds every page, so SplitePdf2File sees
                     // pages.Length equal to the page count and saves the whole document directly
@@ -424,6 +426,7 @@ namespace HFileConverterEXE
                         xlsC.Save(targetFilePath);
                         break;
                     default:
+                        File.Copy(splits[0], targetFilePath);
                         break;
                 }
                 return true;

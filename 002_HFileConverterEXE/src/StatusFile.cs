@@ -3,7 +3,6 @@ using System.Text;
 using System.IO;
 using Aspose;
 using Aspose.Pdf;
-using Aspose.Pdf.Text;
 
 namespace HFileConverterEXE
 {
