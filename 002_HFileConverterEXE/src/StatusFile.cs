@@ -134,6 +134,7 @@ namespace HFileConverterEXE
                     content += "\n";
                     byte[] contentBytes = new UTF8Encoding().GetBytes(content);
                     this.m_log.Write(contentBytes, 0, contentBytes.Length);
+                    this.m_log.Flush();
                 }
             }
             catch

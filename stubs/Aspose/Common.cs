@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -157,12 +158,32 @@ namespace Aspose
             MemoryStream ms = new MemoryStream();
             if (file.IsEncryptedPackage)
             {
-                Decryptor decryptor = Decryptor.GetInstance(new EncryptionInfo(file.m_root));
+                // NPOI finds the agile decryptor by name, in NPOI.OOXML, which must be loaded first.
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(NPOI.POIFS.Crypt.Agile.AgileEncryptionInfoBuilder).TypeHandle);
+                EncryptionInfo info = new EncryptionInfo(file.m_root);
+                Decryptor decryptor = Decryptor.GetInstance(info);
                 if (String.IsNullOrEmpty(password) || !decryptor.VerifyPassword(password))
                 {
                     throw new UnauthorizedAccessException("The password is missing or incorrect: " + path);
                 }
-                decryptor.GetDataStream(file.m_root).CopyTo(ms);
+                // NPOI's data stream garbles an agile package's last partial block, so the 4096-byte
+                // segments are decrypted here with the key that NPOI verified; the size comes first.
+                MemoryStream data = new MemoryStream();
+                file.m_root.CreateDocumentInputStream("EncryptedPackage").CopyTo(data);
+                byte[] bytes = data.ToArray();
+                using (Aes aes = Aes.Create())
+                using (IncrementalHash hash = IncrementalHash.CreateHash(new HashAlgorithmName(info.Header.HashAlgorithm.jceId.Replace("-", ""))))
+                {
+                    aes.Key = decryptor.GetSecretKey().GetEncoded();
+                    for (int i = 0, offset = 8; offset < bytes.Length; i++, offset += 4096)
+                    {
+                        hash.AppendData(info.Header.KeySalt);
+                        hash.AppendData(BitConverter.GetBytes(i));
+                        byte[] iv = hash.GetHashAndReset().Take(info.Header.BlockSize).ToArray();
+                        ms.Write(aes.DecryptCbc(bytes.AsSpan(offset, Math.Min(4096, bytes.Length - offset)), iv, PaddingMode.None));
+                    }
+                }
+                ms.SetLength(BitConverter.ToInt64(bytes, 0));
             }
             else if (file.m_root != null)
             {
