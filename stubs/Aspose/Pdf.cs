@@ -106,7 +106,7 @@ namespace Aspose.Pdf
         {
             m_bytes = File.ReadAllBytes(path);
             m_password = password;
-            m_pdf = PdfDocument.Open(m_bytes, new ParsingOptions { Password = password, UseLenientParsing = false });
+            m_pdf = PdfDocument.Open(m_bytes, new ParsingOptions { Password = password });
             for (int i = 1; i <= m_pdf.NumberOfPages; i++)
             {
                 Pages.Add(new Page(this, i));
@@ -270,7 +270,7 @@ namespace Aspose.Pdf.Facades
             {
                 try
                 {
-                    using (PdfDocument pdf = PdfDocument.Open(m_path, new ParsingOptions { UseLenientParsing = false }))
+                    using (PdfDocument pdf = PdfDocument.Open(m_path))
                     {
                         return true;
                     }

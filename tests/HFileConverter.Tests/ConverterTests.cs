@@ -79,7 +79,7 @@ namespace HFileConverter.Tests
             string pdf = Fixture.MakePdf(25), dir = Fixture.NewDir();
             foreach (string split in new[] { "1", "0" })
             {
-                string output = Path.Combine(dir, "o" + split + ".docx");
+                string output = Path.Combine(dir, split == "1" ? "o.docx" : "o.doc");
                 Assert.Equal(0, Fixture.Convert(pdf, output, split: split).Code);
                 Assert.Equal(25, m_com.GetWordsPagesCount(output, "", out m_error));
                 using (WordprocessingDocument doc = WordprocessingDocument.Open(output, false))
