@@ -94,13 +94,14 @@ namespace Aspose
                 using (FileStream fs = File.OpenRead(path))
                 {
                     fs.ReadAtLeast(head, 5, false);
+                    fs.Position = 0;
+                    m_head = Encoding.Latin1.GetString(head);
+                    if (m_head.StartsWith("\xD0\xCF\x11\xE0", StringComparison.Ordinal))
+                    {
+                        m_root = new POIFSFileSystem(fs).Root;
+                    }
                 }
-                m_head = Encoding.Latin1.GetString(head);
-                if (m_head.StartsWith("\xD0\xCF\x11\xE0", StringComparison.Ordinal))
-                {
-                    m_root = new POIFSFileSystem(File.OpenRead(path)).Root;
-                }
-                else if (m_head.StartsWith("PK", StringComparison.Ordinal))
+                if (m_head.StartsWith("PK", StringComparison.Ordinal))
                 {
                     using (ZipArchive zip = ZipFile.OpenRead(path))
                     using (Stream types = zip.GetEntry("[Content_Types].xml").Open())
