@@ -138,11 +138,13 @@ namespace HFileConverterCOM
                 // and the catch turns that into -1 with the exception text in error.
                 if (password.Length > 0)
                 {
-                    count = new Aspose.Pdf.Document(path, password).Pages.Count;
+                    using Aspose.Pdf.Document doc = new Aspose.Pdf.Document(path, password);
+                    count = doc.Pages.Count;
                 }
                 else
                 {
-                    count = new Aspose.Pdf.Document(path).Pages.Count;
+                    using Aspose.Pdf.Document doc = new Aspose.Pdf.Document(path);
+                    count = doc.Pages.Count;
                 }
                 return count;
             }
@@ -267,11 +269,13 @@ namespace HFileConverterCOM
                     Aspose.Slides.LoadOptions loadOptions = new Aspose.Slides.LoadOptions();
                     loadOptions.Password = password;
 
-                    return new Aspose.Slides.Presentation(path, loadOptions).Slides.Count;
+                    using Aspose.Slides.Presentation ppt = new Aspose.Slides.Presentation(path, loadOptions);
+                    return ppt.Slides.Count;
                 }
                 else
                 {
-                    return new Aspose.Slides.Presentation(path).Slides.Count;
+                    using Aspose.Slides.Presentation ppt = new Aspose.Slides.Presentation(path);
+                    return ppt.Slides.Count;
                 }
             }
             catch (Exception ex)
@@ -299,7 +303,7 @@ namespace HFileConverterCOM
             error = "";
             try
             {
-                Aspose.Pdf.Facades.PdfFileInfo pdfInfo = new Aspose.Pdf.Facades.PdfFileInfo(path);
+                using Aspose.Pdf.Facades.PdfFileInfo pdfInfo = new Aspose.Pdf.Facades.PdfFileInfo(path);
                
                 if (pdfInfo.IsEncrypted)
                 {
@@ -349,6 +353,7 @@ namespace HFileConverterCOM
                 // Success is judged only by the constructor not throwing. Any load failure, not
                 // just a wrong password, comes back as false, with the cause in error.
                 Aspose.Pdf.Document doc = new Aspose.Pdf.Document(path, password);
+                doc.Dispose();
                 return true;
             }
             catch (Exception ex)
@@ -533,7 +538,7 @@ namespace HFileConverterCOM
 
                 // The presentation is opened only to test the password; any exception, whatever
                 // its cause, yields false.
-                new Aspose.Slides.Presentation(path, l);
+                new Aspose.Slides.Presentation(path, l).Dispose();
                 return true;
             }
             catch (Exception ex)
@@ -576,7 +581,7 @@ namespace HFileConverterCOM
                 {
                     return cellFileInfo.LoadFormat.ToString();
                 }
-                Aspose.Pdf.Facades.PdfFileInfo pdfInfo = new Aspose.Pdf.Facades.PdfFileInfo(path);
+                using Aspose.Pdf.Facades.PdfFileInfo pdfInfo = new Aspose.Pdf.Facades.PdfFileInfo(path);
                 // PDF has no load-format name here, so the fixed text "Pdf" is returned.
                 if (pdfInfo.IsPdfFile)
                 {

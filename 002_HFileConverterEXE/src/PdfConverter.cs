@@ -163,9 +163,9 @@ namespace HFileConverterEXE
                                     break;
                                 case "tiff":
                                     TiffDevice tiffDevice = new TiffDevice(res);
-                                    // TiffDevice takes a page range rather than a single page,
-                                    // passed here as i to i + 1.
-                                    tiffDevice.Process(m_pdf, i, i + 1, imageStream);
+                                    // TiffDevice takes an inclusive page range rather than a single
+                                    // page, passed here as i to i.
+                                    tiffDevice.Process(m_pdf, i, i, imageStream);
                                     break;
                                 // Unknown formats still create an empty file at strFilePath, since
                                 // the stream is opened before the switch.
@@ -286,6 +286,7 @@ namespace HFileConverterEXE
                         break;
                     case SaveFormat.Pptx:
                         Aspose.Slides.Presentation tppt = new Aspose.Slides.Presentation(filepath);
+                        tppt.Dispose();
                         break;
                     case SaveFormat.Excel:
                         Aspose.Cells.Workbook txls = new Aspose.Cells.Workbook(filepath);
@@ -373,7 +374,7 @@ namespace HFileConverterEXE
                         {
                             try
                             {
-                                Aspose.Slides.Presentation pptx = new Aspose.Slides.Presentation(f);
+                                using Aspose.Slides.Presentation pptx = new Aspose.Slides.Presentation(f);
 
                                 foreach (Aspose.Slides.ISlide s in pptx.Slides)
                                 {
@@ -393,6 +394,7 @@ namespace HFileConverterEXE
                         if (pptxC.Slides.Count > 1)
                             pptxC.Slides.RemoveAt(0);
                         pptxC.Save(targetFilePath, Aspose.Slides.Export.SaveFormat.Pptx);
+                        pptxC.Dispose();
                         break;
                     case SaveFormat.Excel:
                         Aspose.Cells.Workbook xlsC = new Aspose.Cells.Workbook();

@@ -43,7 +43,7 @@ namespace HFileConverterEXE
                 {
                     try
                     {
-                        sf.m_log = new FileStream(sf.m_strLogPath, FileMode.OpenOrCreate);
+                        sf.m_log = new FileStream(sf.m_strLogPath, FileMode.Append);
                     }
                     catch
                     {

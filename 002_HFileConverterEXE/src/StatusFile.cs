@@ -38,7 +38,7 @@ namespace HFileConverterEXE
             {
                 if (File.Exists(path))
                 {
-                    FileStream fr = new FileStream(path, FileMode.Open);
+                    FileStream fr = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     m_strSelfFilePath = path;
                     byte[] filecontent = new byte[fr.Length];
                     int index = 0;

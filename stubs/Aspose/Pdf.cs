@@ -83,7 +83,7 @@ namespace Aspose.Pdf
         }
     }
 
-    public class Document
+    public class Document : IDisposable
     {
         internal byte[] m_bytes;
         internal string m_password;
@@ -111,6 +111,14 @@ namespace Aspose.Pdf
             {
                 Pages.Add(new Page(this, i));
             }
+        }
+
+        /// <summary>
+        /// Releases the opened PDF.
+        /// </summary>
+        public void Dispose()
+        {
+            m_pdf?.Dispose();
         }
 
         public void Save(string path, SaveFormat format)
@@ -252,13 +260,20 @@ namespace Aspose.Pdf.Facades
     /// <summary>
     /// What a file tells of itself as a PDF.
     /// </summary>
-    public class PdfFileInfo
+    public class PdfFileInfo : IDisposable
     {
         private string m_path;
 
         public PdfFileInfo(string path)
         {
             m_path = path;
+        }
+
+        /// <summary>
+        /// Nothing stays open: each property opens and closes the file.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         /// <summary>

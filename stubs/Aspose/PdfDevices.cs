@@ -155,12 +155,12 @@ namespace Aspose.Pdf.Devices
         }
 
         /// <summary>
-        /// Writes the pages from fromPage up to, not including, toPage, one frame a page.
+        /// Writes the pages from fromPage to toPage, both included, one frame a page.
         /// </summary>
         public void Process(Document document, int fromPage, int toPage, Stream stream)
         {
             Image image = PageImage.Load(document.Pages[fromPage], m_res);
-            for (int i = fromPage + 1; i < toPage; i++)
+            for (int i = fromPage + 1; i <= toPage; i++)
             {
                 image.Frames.AddFrame(PageImage.Load(document.Pages[i], m_res).Frames.RootFrame);
             }

@@ -118,7 +118,7 @@ namespace Aspose.Slides
         }
     }
 
-    public class Presentation
+    public class Presentation : IDisposable
     {
         private const string m_ns = "xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\" xmlns:p=\"http://schemas.openxmlformats.org/presentationml/2006/main\"";
         private const string m_tree = "<p:cSld><p:spTree><p:nvGrpSpPr><p:cNvPr id=\"1\" name=\"\"/><p:cNvGrpSpPr/><p:nvPr/></p:nvGrpSpPr><p:grpSpPr/>";
@@ -160,6 +160,13 @@ namespace Aspose.Slides
                     Slides.m_slides.Add(new Slide { m_lines = slide.Slide.Descendants<A.Paragraph>().Select(p => String.Concat(p.Descendants<A.Text>().Select(t => t.Text))).ToList() });
                 }
             }
+        }
+
+        /// <summary>
+        /// Nothing stays open: the file is read whole when it is loaded.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         public void Save(string path, Export.SaveFormat format)

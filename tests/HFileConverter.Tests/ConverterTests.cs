@@ -25,9 +25,13 @@ namespace HFileConverter.Tests
             Assert.Equal(1, Fixture.Convert(pdf, output, md5: new string('0', 32)).Code);
             Assert.False(File.Exists(output));
             Assert.Equal(0, Fixture.Convert(pdf, output).Code);
-            Assert.Equal(Path.Combine(dir, "o(2).html"), Fixture.Convert(pdf, output).Status[4]);
-            Assert.Equal(Path.Combine(dir, "o(3).html"), Fixture.Convert(pdf, output).Status[4]);
+            string log = Path.Combine(dir, "log.txt");
+            Assert.Equal(Path.Combine(dir, "o(2).html"), Fixture.Convert(pdf, output, log: log).Status[4]);
+            var third = Fixture.Convert(pdf, output, log: log);
+            Assert.Equal(Path.Combine(dir, "o(3).html"), third.Status[4]);
             Assert.True(File.Exists(Path.Combine(dir, "o(3).html")));
+            // A second run on the same log adds to it.
+            Assert.Equal(3, third.Log.Split("HFileConverterExe Start").Length);
 
             var failed = Fixture.Convert(pdf + ".missing", Path.Combine(dir, "x.html"));
             Assert.Equal(255, failed.Code);

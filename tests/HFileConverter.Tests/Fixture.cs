@@ -45,13 +45,14 @@ namespace HFileConverter.Tests
 
         /// <summary>
         /// Writes the 12-line status file beside the output, runs the converter and returns its
-        /// exit code, the status file's lines afterwards and the log.
+        /// exit code, the status file's lines afterwards and the log, a new one unless log is given.
         /// </summary>
         public static (int Code, string[] Status, string Log) Convert(string input, string output, string subFormat = "", string password = "",
-            string pages = "", string split = "1", string quality = "100", string md5 = "")
+            string pages = "", string split = "1", string quality = "100", string md5 = "", string log = null)
         {
             string dir = NewDir();
-            string status = Path.Combine(dir, "status.txt"), log = Path.Combine(dir, "log.txt");
+            string status = Path.Combine(dir, "status.txt");
+            log ??= Path.Combine(dir, "log.txt");
             File.WriteAllText(status, String.Join("\r\n", "0", "0", "", input, output, Path.Combine(dir, "tmp"), log, subFormat, password, pages, split, quality));
             string exe = typeof(HFileConverterEXE.ConverterHelper).Assembly.Location;
             using (Process p = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { exe, status, md5 } }))
