@@ -49,35 +49,35 @@ namespace HFileConverterEXE
                         index += fr.Read(filecontent, 0, (int)fr.Length);
                     } while (index < fr.Length);
                     
-                    string fullfileidx = new UTF8Encoding().GetString(filecontent);
+                    string fileText = new UTF8Encoding().GetString(filecontent);
 
-                    if (md5.Length > 0 && md5 != ConverterHelper.GetMD5String("0123456789" + fullfileidx + "9876543210"))
+                    if (md5.Length > 0 && md5 != ConverterHelper.GetMD5String("0123456789" + fileText + "9876543210"))
                     {
                         System.Environment.Exit(1);
                     }
 
-                    string[] idx = new string[] { "\r\n" };
-                    string[] saw = fullfileidx.Split(idx, StringSplitOptions.None);
-                    if (saw.Length >= 2)
+                    string[] lineBreak = new string[] { "\r\n" };
+                    string[] lines = fileText.Split(lineBreak, StringSplitOptions.None);
+                    if (lines.Length >= 2)
                     {
                         if (this.m_bFistReadFinished)
                         {
-                            m_strQuit = saw[1];
+                            m_strQuit = lines[1];
                         }
                         else
                         {
-                            this.m_lfPercent = Convert.ToDouble(saw[0]);
-                            this.m_strQuit = saw[1];
-                            this.m_strErrorInfo = saw[2];
-                            this.m_strInputFilePath = saw[3];
-                            this.m_strOutputFilePath = saw[4];
-                            this.m_strTempPath = saw[5];
-                            this.m_strLogPath = saw[6];
-                            this.m_strSubFormat = saw[7];
-                            this.m_strPassword = saw[8];
-                            this.m_strPages = saw[9];
-                            this.m_strEnableSplit = saw[10];
-                            this.m_strImgQuality = saw[11];
+                            this.m_lfPercent = Convert.ToDouble(lines[0]);
+                            this.m_strQuit = lines[1];
+                            this.m_strErrorInfo = lines[2];
+                            this.m_strInputFilePath = lines[3];
+                            this.m_strOutputFilePath = lines[4];
+                            this.m_strTempPath = lines[5];
+                            this.m_strLogPath = lines[6];
+                            this.m_strSubFormat = lines[7];
+                            this.m_strPassword = lines[8];
+                            this.m_strPages = lines[9];
+                            this.m_strEnableSplit = lines[10];
+                            this.m_strImgQuality = lines[11];
                             m_bFistReadFinished = true;
                         }
 
@@ -118,9 +118,9 @@ namespace HFileConverterEXE
 
                 return true;
             }
-            catch (Exception e)
+            catch
             {
-                string t = e.ToString();
+                ;
             }
             return false;
         }
