@@ -8,7 +8,7 @@ namespace HFileConverterEXE
     {
         public static StatusFile sf = new StatusFile();
         public static bool bQuit = false;
-        static void Thread1()
+        static void WatchQuitFlag()
         {
             while (true)
             {
@@ -89,7 +89,7 @@ namespace HFileConverterEXE
                 // Writes the possibly renamed output path back so the caller sees the real target.
                 sf.WriteStatusFile();
 
-                Thread t = new Thread(Thread1);
+                Thread t = new Thread(WatchQuitFlag);
                 t.Start();
 
 
@@ -133,9 +133,8 @@ namespace HFileConverterEXE
                     Environment.Exit(-1);
                 }
             }
-            catch(Exception e)
+            catch
             {
-                string str = e.ToString();
                 Environment.Exit(-1);
             }
         }
