@@ -123,7 +123,7 @@ namespace HFileConverterEXE
 
             int counter = 1;
 
-            int imgQuality = System.Convert.ToInt32(m_sf.m_strImgQuality);
+            int imgQuality = Convert.ToInt32(m_sf.m_strImgQuality);
 
             for (int i = 1; i <= m_pdf.Pages.Count; i++)
             {
@@ -137,7 +137,7 @@ namespace HFileConverterEXE
 
                             // Quality is a percentage of 300 DPI; quality 50 gives 150 DPI, and
                             // integer division truncates, so 33 gives 99.
-                            Aspose.Pdf.Devices.Resolution res = new Resolution(300 * imgQuality/ 100);
+                            Resolution res = new Resolution(300 * imgQuality/ 100);
 
                             switch (strOFmt)
                             {
@@ -282,14 +282,13 @@ namespace HFileConverterEXE
                 {
                     case SaveFormat.Doc:
                     case SaveFormat.DocX:
-                        Aspose.Words.Document tdoc = new Aspose.Words.Document(filepath);
+                        new Aspose.Words.Document(filepath);
                         break;
                     case SaveFormat.Pptx:
-                        Aspose.Slides.Presentation tppt = new Aspose.Slides.Presentation(filepath);
-                        tppt.Dispose();
+                        new Aspose.Slides.Presentation(filepath).Dispose();
                         break;
                     case SaveFormat.Excel:
-                        Aspose.Cells.Workbook txls = new Aspose.Cells.Workbook(filepath);
+                        new Aspose.Cells.Workbook(filepath);
                         break;
                     default:
                         break;
@@ -358,8 +357,7 @@ namespace HFileConverterEXE
                             }
                             catch (Exception e)
                             {
-                                string estr = e.ToString();
-                                m_sf.WriteLogFile(estr);
+                                m_sf.WriteLogFile(e.ToString());
                             }
                         }
                         // A new Words document starts with an empty section; it is dropped once
@@ -385,8 +383,7 @@ namespace HFileConverterEXE
                             }
                             catch (Exception e)
                             {
-                                string estr = e.ToString();
-                                m_sf.WriteLogFile(estr);
+                                m_sf.WriteLogFile(e.ToString());
                             }
                         }
                         // A new presentation starts with one blank slide, removed once copied
@@ -418,8 +415,7 @@ namespace HFileConverterEXE
                             }
                             catch (Exception e)
                             {
-                                string estr = e.ToString();
-                                m_sf.WriteLogFile(estr);
+                                m_sf.WriteLogFile(e.ToString());
                             }
                         }
                         // A new workbook has one default sheet, removed once copied sheets exist.
@@ -435,8 +431,7 @@ namespace HFileConverterEXE
             }
             catch (Exception e)
             {
-                string estr = e.ToString();
-                m_sf.WriteLogFile(estr);
+                m_sf.WriteLogFile(e.ToString());
                 return false;
             }
         }
