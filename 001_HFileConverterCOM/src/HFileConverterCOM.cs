@@ -471,12 +471,12 @@ namespace HFileConverterCOM
             error = "";
             try
             {
-                Aspose.Cells.LoadOptions l = new Aspose.Cells.LoadOptions();
-                l.Password = password;
+                Aspose.Cells.LoadOptions loadOptions = new Aspose.Cells.LoadOptions();
+                loadOptions.Password = password;
 
                 // Construction is the check: a missing file or unsupported format also gives
                 // false, indistinguishable from a wrong password except through error.
-                new Aspose.Cells.Workbook(path, l);
+                new Aspose.Cells.Workbook(path, loadOptions);
                 return true;
             }
             catch (Exception ex)
@@ -533,12 +533,12 @@ namespace HFileConverterCOM
             error = "";
             try
             {
-                Aspose.Slides.LoadOptions l = new Aspose.Slides.LoadOptions();
-                l.Password = password;
+                Aspose.Slides.LoadOptions loadOptions = new Aspose.Slides.LoadOptions();
+                loadOptions.Password = password;
 
                 // The presentation is opened only to test the password; any exception, whatever
                 // its cause, yields false.
-                new Aspose.Slides.Presentation(path, l).Dispose();
+                new Aspose.Slides.Presentation(path, loadOptions).Dispose();
                 return true;
             }
             catch (Exception ex)
